@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
 using MatCMS.Plugin;
 
 /// <summary>
@@ -291,8 +292,8 @@ if(document.readyState==='loading')document.addEventListener('DOMContentLoaded',
     sealed record Pic(byte[] Bytes, string Type, string ETag, DateTime At);
 
     /// <summary>The catalogue, from the cache or fetched (always with <paramref name="fresh"/>); never throws. Data, or null plus a message.</summary>
-    public static async System.Threading.Tasks.Task<(JsonObject? Data, string? Error)> CatalogAsync(
-        IPluginContext ctx, bool fresh, System.Threading.CancellationToken ct)
+    public static async Task<(JsonObject? Data, string? Error)> CatalogAsync(
+        IPluginContext ctx, bool fresh, CancellationToken ct)
     {
         var url = BaseUrl(ctx);
         if (url is null) return (null, ctx.T("se.err.url"));
@@ -387,10 +388,10 @@ if(document.readyState==='loading')document.addEventListener('DOMContentLoaded',
     // Block (site)
     // ───────────────────────────────────────────────────────────────────────
 
-    public static async System.Threading.Tasks.Task<PluginResult> RenderAsync(
-        IPluginContext ctx, System.Threading.CancellationToken ct)
+    public static async Task<PluginResult> RenderAsync(
+        IPluginContext ctx, CancellationToken ct)
     {
-        var block = ctx.Block!;
+        var block = ctx.Block;
         string Val(string id) => block?.Get(id) ?? "";
         List<JsonObject> Books(JsonObject source, string name, bool wanted, Func<JsonObject, bool>? keep = null)
             => !wanted ? [] : (source[name] as JsonArray ?? []).OfType<JsonObject>().Where(x => keep == null || keep(x)).ToList();
@@ -762,7 +763,7 @@ if(document.readyState==='loading')document.addEventListener('DOMContentLoaded',
             .ToList();
 
     /// <summary>Fetch one plugin's picture from the selected source and keep it as (cached) bytes. Only picture ids the catalogue itself lists are proxied, 3 MB at most, with no redirect followed, so the route is no open proxy: a picture the plugin does not carry is 404.</summary>
-    public static async System.Threading.Tasks.Task<PluginResult> ImageAsync(IPluginContext ctx, System.Threading.CancellationToken ct)
+    public static async Task<PluginResult> ImageAsync(IPluginContext ctx, CancellationToken ct)
     {
         var request = ctx.Request;
         var key = request.R("key") ?? "";
@@ -828,8 +829,8 @@ if(document.readyState==='loading')document.addEventListener('DOMContentLoaded',
     /// Whether the catalogue answers, with counts per kind and the endpoint in use;
     /// the refresh button fetches the catalogue afresh.
     /// </summary>
-    public static async System.Threading.Tasks.Task<PluginResult> StatusAsync(
-        IPluginContext ctx, System.Threading.CancellationToken ct)
+    public static async Task<PluginResult> StatusAsync(
+        IPluginContext ctx, CancellationToken ct)
     {
         var (data, err) = await CatalogAsync(ctx, ctx.Request.Q("refresh") == "1", ct);
         var plugins = data?["plugins"] is JsonArray ja ? ja.OfType<JsonObject>() : [];
@@ -839,13 +840,13 @@ if(document.readyState==='loading')document.addEventListener('DOMContentLoaded',
                 Ui.Button(ctx.T("se.status.refresh"), "?refresh=1", UiButtonKind.Primary, "ti-refresh", true)),
             data is null
                 ? Ui.Alert(err ?? ctx.T("se.err.fetch"), UiTone.Danger)
-                : Ui.Alert(ctx.T("se.status.ok", SeShowcase.BaseUrl(ctx) ?? ""), UiTone.Ok),
+                : Ui.Alert(ctx.T("se.status.ok", BaseUrl(ctx) ?? ""), UiTone.Ok),
             data is null ? null : Ui.Stats(
                 Ui.Stat(ctx.T("se.o.plugins"), C("plugins").ToString(CultureInfo.InvariantCulture),
                     ctx.T("se.status.natives", plugins.Count(p => S(p["kind"]) == "native"))),
                 Ui.Stat(ctx.T("se.o.templates"), C("templates").ToString(CultureInfo.InvariantCulture)),
                 Ui.Stat(ctx.T("se.o.components"), C("components").ToString(CultureInfo.InvariantCulture))),
-            Ui.Muted(ctx.T("se.status.how", SeShowcase.CatalogPath(ctx))));
+            Ui.Muted(ctx.T("se.status.how", CatalogPath(ctx))));
         return PluginResult.Page(page, ctx.T("se.nav"));
     }
 }
