@@ -393,7 +393,7 @@ if(document.readyState==='loading')document.addEventListener('DOMContentLoaded',
     {
         var block = ctx.Block;
         string Val(string id) => block?.Get(id) ?? "";
-        List<JsonObject> Books(JsonObject source, string name, bool wanted, Func<JsonObject, bool>? keep = null)
+        List<JsonObject> Entries(JsonObject source, string name, bool wanted, Func<JsonObject, bool>? keep = null)
             => !wanted ? [] : (source[name] as JsonArray ?? []).OfType<JsonObject>().Where(x => keep == null || keep(x)).ToList();
         var show = Val("show") is { Length: > 0 } s ? s : "plugins";
         var kind = Val("kind");
@@ -418,10 +418,10 @@ if(document.readyState==='loading')document.addEventListener('DOMContentLoaded',
             return PluginResult.Fragment(sb.Append("</div></section>").Append(Css).ToString());
         }
 
-        var allPlugins = Books(data, "plugins", show is "plugins" or "all", p =>
+        var allPlugins = Entries(data, "plugins", show is "plugins" or "all", p =>
             show != "plugins" || kind.Length == 0 || S(p["kind"]) == kind);
-        var allTemplates = Books(data, "templates", show is "templates" or "all");
-        var allComponents = Books(data, "components", show is "components" or "all");
+        var allTemplates = Entries(data, "templates", show is "templates" or "all");
+        var allComponents = Entries(data, "components", show is "components" or "all");
         var plugins = allPlugins.Select(x => Localized(x, ctx.Locale)).Take(limit).ToList();
         var templates = allTemplates.Select(x => Localized(x, ctx.Locale)).Take(limit).ToList();
         var components = allComponents.Select(x => Localized(x, ctx.Locale)).Take(limit).ToList();
@@ -656,14 +656,14 @@ if(document.readyState==='loading')document.addEventListener('DOMContentLoaded',
         var alt = Hex(Of("alt"));
         var secondary = Hex(Of("secondary"));
         var radius = int.TryParse(Of("buttonRadius"), NumberStyles.None, CultureInfo.InvariantCulture, out var r) ? Math.Clamp(r, 0, 40) : 4;
-        var tf = Font(Of("headingFont"));
-        var tb = Font(Of("bodyFont"));
+        var headingFont = Font(Of("headingFont"));
+        var bodyFont = Font(Of("bodyFont"));
         var style = new StringBuilder()
             .Append("--ta:").Append(accent).Append(";--tb:").Append(bg).Append(";--th:").Append(head)
             .Append(";--tx:").Append(text).Append(";--thb:").Append(headerBg).Append(";--tht:").Append(headerText)
             .Append(";--tl:").Append(alt ?? "color-mix(in srgb," + accent + " 9%,#fff)")
             .Append(";--tr:").Append((radius / 2d).ToString("0.#", CultureInfo.InvariantCulture)).Append("px");
-        if (tf.Length > 0) style.Append(";--tf:'").Append(tf).Append("',sans-serif");
+        if (headingFont.Length > 0) style.Append(";--tf:'").Append(headingFont).Append("',sans-serif");
 
         sb.Append("<article class=\"se-card se-template\" data-se-text=\"")
           .Append(E(SearchText(name, S(t["description"])))).Append("\">")
@@ -681,7 +681,7 @@ if(document.readyState==='loading')document.addEventListener('DOMContentLoaded',
             if (col is not null) sb.Append("<i style=\"background:").Append(col).Append("\"></i>");
         }
         foreach (var col in new[] { accent, secondary, alt, head }.OfType<string>().Distinct()) Dot(col);
-        var fonts = new[] { tf, tb }.Where(f => f.Length > 0).Distinct().ToList();
+        var fonts = new[] { headingFont, bodyFont }.Where(f => f.Length > 0).Distinct().ToList();
         if (fonts.Count > 0) sb.Append("<span>").Append(E(string.Join(" · ", fonts))).Append("</span>");
         sb.Append("</div></div></article>");
     }
