@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 /// <summary>Die Texte des Plugins (Admin und Website).</summary>
 public static class SeText
 {
@@ -11,7 +13,7 @@ public static class SeText
     /// singular text with no placeholder. Because the initializer uses the indexer, a repeated key
     /// overwrites the earlier entry instead of throwing.
     /// </summary>
-    public static readonly System.Collections.Generic.Dictionary<string, string> De = new()
+    public static readonly Dictionary<string, string> De = new()
     {
         ["se.nav"] = "Store-Einblick",
         ["se.tab.status"] = "Status",
@@ -94,7 +96,7 @@ public static class SeText
     /// argument fits both. For example, formatting se.status.natives with 3 gives "3 of them
     /// native" here and "davon 3 Native" in German.
     /// </summary>
-    public static readonly System.Collections.Generic.Dictionary<string, string> En = new()
+    public static readonly Dictionary<string, string> En = new()
     {
         ["se.nav"] = "Store showcase",
         ["se.tab.status"] = "Status",
